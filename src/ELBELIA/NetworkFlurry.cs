@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace ELBELIA {
+	public class NetworkFlurry : AdNetwork {
+		public NetworkFlurry() {
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace ELBELIA
+{
+    public class NetworkTapjoy : AdNetwork
+    {
+    }
+}

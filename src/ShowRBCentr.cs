@@ -1,0 +1,40 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class ShowRBCentr : MonoBehaviour
+{
+    [SerializeField]
+    Gun gun;
+    [SerializeField]
+    Vector3 cm = Vector3.zero;
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    [EasyButtons.Button(EasyButtons.ButtonMode.AlwaysEnabled)]
+    public void ShowCenterMass()
+    {
+        cm = gun.rb.centerOfMass;
+    }
+
+    [EasyButtons.Button(EasyButtons.ButtonMode.AlwaysEnabled)]
+    public void SetCenterMass()
+    {
+        cm = transform.position - gun.transform.position;
+        gun.centerOfMass = cm;
+        gun.rb.centerOfMass = cm;
+    }
+
+    private void OnDrawGizmos()
+    {
+        if(gun != null)
+        {
+            Gizmos.color = Color.yellow;
+            Gizmos.DrawSphere(gun.transform.position + gun.rb.centerOfMass, 0.1f);
+
+        }
+    }
+
+}
