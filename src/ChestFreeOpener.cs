@@ -169,8 +169,8 @@ public class ChestFreeOpener : MonoBehaviour {
         pattern.sizeDelta = new Vector2(898f, 112f);
         closeBtn.gameObject.SetActive(false);
         claimBtnGO.SetActive(true);
-        int chance = RSettings.GetIntArray("FreeChestRaw").Length;
-        int luckyPlz = RSettings.GetIntArray("FreeChestRaw")[DataManager.instance.freeChestCount % chance];
+        int chance = RSettings.GetIntArray("Free_CHEST").Length;
+        int luckyPlz = RSettings.GetIntArray("Free_CHEST")[DataManager.instance.freeChestCount % chance];
         DataManager.instance.freeChestCount++;
         if (luckyPlz == 2) {
             List<string> g =  new List<string>();

@@ -235,6 +235,7 @@ public class DataManager : MonoBehaviour {
 				TMReady = true;
 
 				CheckGiftFree ();
+				CheckSpecialOffer ();
 				CheckSubscription ();
 		}
 

@@ -52,7 +52,7 @@ class DefaultSettings {
     public static String Blaster_GUN = "25,12,1";
     public static String M16a1_GUN = "20,20,0.1";
     public static String MaxVolcano_GUN = "15,30,0.075";
-    public static String Tommy_GUN = "18,20,0.1";
+    public static String TommyGun_GUN = "18,20,0.1";
     public static String RPG_GUN = "35,5,1";
 
 

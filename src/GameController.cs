@@ -205,12 +205,14 @@ public class GameController : MonoBehaviour {
     private void OnEnable() {
         ContinueController.ContinueClosed += CloseGameToStart;
         ContinueController.ContinueRevive += Revive;
+        ContinueController.ContinueRestart += ReloadScene;
     }
 
     private void OnDisable() {
         ac.StoreMusicTime();
         ContinueController.ContinueClosed -= CloseGameToStart;
         ContinueController.ContinueRevive -= Revive;
+        ContinueController.ContinueRestart -= ReloadScene;
     }
 
     void CloseGameToStart() {

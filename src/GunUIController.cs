@@ -1,8 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using TMPro;
-using UnityEngine.SocialPlatforms;
 using System;
 
 public class GunUIController : MonoBehaviour
