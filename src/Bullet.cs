@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Bullet : ObjectController {
+    void OnTriggerEnter(Collider other) {
+        if (IsGun(other)) {
+            GameController.instance.AddBullets(gameObject);
+        }
+    }
+}

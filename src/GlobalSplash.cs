@@ -1,0 +1,49 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The curtain between scenes: closed covers the screen, open shows it. Kept across scenes.
+public class GlobalSplash : MonoBehaviour {
+    static GlobalSplash _instance;
+    Image curtain;
+
+    public static GlobalSplash instance {
+        get {
+            if (_instance == null) {
+                _instance = FindObjectOfType<GlobalSplash>();
+                if (_instance == null) {
+                    GameObject go = new GameObject("GlobalSplash");
+                    _instance = go.AddComponent<GlobalSplash>();
+                }
+                DontDestroyOnLoad(_instance.gameObject);
+            }
+            return _instance;
+        }
+    }
+
+    Image Curtain() {
+        if (curtain == null) {
+            GameObject go = new GameObject("SplashCurtain");
+            go.transform.SetParent(transform, false);
+            curtain = go.AddComponent<Image>();
+            curtain.color = new Color(0, 0, 0, 0);
+            curtain.raycastTarget = false;
+        }
+        return curtain;
+    }
+
+    public void JustClose() {
+        Curtain().DOKill();
+        curtain.color = Color.black;
+    }
+
+    public void OpenSplash() {
+        Curtain().DOKill();
+        curtain.DOColor(new Color(0, 0, 0, 0), 0.5f);
+    }
+
+    public void CloseSplash() {
+        Curtain().DOKill();
+        curtain.DOColor(Color.black, 0.5f);
+    }
+}

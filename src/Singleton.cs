@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class Singleton<T> : ELBELIA.HMSingleton<T> where T : MonoBehaviour {
+}

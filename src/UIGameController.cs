@@ -1,0 +1,50 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIGameController : MonoBehaviour {
+    public static UIGameController instance;
+
+    [SerializeField] Text coinsText;
+    [SerializeField] Text bulletsText;
+    [SerializeField] GameObject[] stars;
+    [SerializeField] GameObject handTutor;
+    [SerializeField] Image closer;
+    [SerializeField] Color closerColor = new Color(0, 0, 0, 0.7f);
+
+    void Awake() {
+        instance = this;
+    }
+
+    public void UpdateCoinsLabel(int coins) {
+        coinsText.text = coins.ToString();
+    }
+
+    public void UpdateBulletsLabel(string bullets) {
+        bulletsText.text = bullets;
+    }
+
+    public void UpdateStar(int index) {
+        stars[index].SetActive(true);
+    }
+
+    public void AppearHandTutor() {
+        handTutor.SetActive(true);
+    }
+
+    public void RemoveTutor() {
+        handTutor.SetActive(false);
+    }
+
+    public void CloserAppear(float delay) {
+        closer.DOKill();
+        closer.gameObject.SetActive(true);
+        closer.color = new Color(closerColor.r, closerColor.g, closerColor.b, 0);
+        closer.DOColor(closerColor, 0.3f).SetDelay(delay);
+    }
+
+    public void CloserDisappear() {
+        closer.DOKill();
+        closer.gameObject.SetActive(false);
+    }
+}
