@@ -42,6 +42,9 @@ public static class MenuScene {
         shop.SetActive(false);
         Btn("BackBtn", shop.transform, scc.BackToMain, new Vector2(-420f, 800f));
 
+        // The skins' controller before the scroll: on the shop's opening its OnEnable resets the buttons, then the scroll's shows the gun.
+        GameObject gunUIGO = Ui("GunUIController", shop.transform, new Vector2(0f, -400f));
+        GunUIController gunUI = gunUIGO.AddComponent<GunUIController>();
         GameObject scrollGO = Ui("HorizontalScroll", shop.transform, new Vector2(0f, 300f));
         GameObject mainNode = Ui("Guns", scrollGO.transform);
         for (int i = 0; i < gunCount; i++) {
@@ -62,8 +65,6 @@ public static class MenuScene {
             "circlesR", Circles("CirclesR", scrollGO.transform, gunCount, 1),
             "circlesL", Circles("CirclesL", scrollGO.transform, gunCount, -1));
 
-        GameObject gunUIGO = Ui("GunUIController", shop.transform, new Vector2(0f, -400f));
-        GunUIController gunUI = gunUIGO.AddComponent<GunUIController>();
         GameObject[] skinsBtn = new GameObject[6], notifs = new GameObject[6];
         Image[] locks = new Image[6], lockIcons = new Image[6], bgs = new Image[6], icons = new Image[6];
         Shadow[] shadows = new Shadow[6];

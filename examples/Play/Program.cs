@@ -33,6 +33,7 @@ public static class Program {
 
     public static void Start(string prefsFolder) {
         EngineHost.Reset(prefsFolder);
+        touching = false;
         EngineHost.RegisterScene(1, "start", MenuScene.Build);
         EngineHost.RegisterScene(2, "game", GameScene.Build);
         SceneManager.LoadScene(1);
@@ -67,7 +68,10 @@ public static class Program {
                 EngineHost.Frame();
                 break;
             case "click":
-                Click(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null);
+                object result = Click(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null);
+                if (result != null) {
+                    Console.WriteLine("= " + result);
+                }
                 EngineHost.Frame();
                 break;
             case "focus":

@@ -46,7 +46,9 @@ namespace ELBELIA {
 				case "Facebook":
 					return new NetworkFacebook(gameObject, p);
 				case "AppLovin":
-					applovin = new NetworkApplovin(gameObject, p);
+					// Set before its set-up: the SDK's load events come to this object while it initializes.
+					applovin = new NetworkApplovin(gameObject, new NetworkParams[0]);
+					applovin.Initialize(p);
 					return applovin;
 				case "AdColony":
 					return new NetworkAdColony(p);

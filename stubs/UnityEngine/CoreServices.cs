@@ -102,9 +102,9 @@ namespace UnityEngine {
         public static void LogError(object message) => Log("[Error] " + message);
         public static void LogException(Exception exception) => Log("[Exception] " + exception);
         public static void DrawLine(Vector3 start, Vector3 end) => DrawLine(start, end, Color.white);
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) => EngineHost.Lines.Add((start, end, color));
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) => EngineHost.DrawLine(start, end, color, duration);
         public static void DrawRay(Vector3 start, Vector3 dir) => DrawLine(start, start + dir, Color.white);
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) => DrawLine(start, start + dir, color);
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) => DrawLine(start, start + dir, color, duration);
     }
 
     public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }

@@ -8,6 +8,7 @@ namespace UnityEngine {
     public static class EngineHost {
         public static Action<string> Log = Console.WriteLine;
         public static readonly List<(Vector3 start, Vector3 end, Color color)> Lines = new List<(Vector3, Vector3, Color)>();
+        static readonly List<double> lineEnds = new List<double>();
         internal static readonly Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
         internal static Scene active;
         static (int index, AsyncOperation op)? pending;
@@ -35,6 +36,7 @@ namespace UnityEngine {
             Input.list.Clear();
             Random.InitState(0);
             Lines.Clear();
+            lineEnds.Clear();
             PlayerPrefs.Open(prefsFolder);
         }
 
@@ -66,7 +68,6 @@ namespace UnityEngine {
 
         public static void Frame() {
             Life.inFrame = true;
-            Lines.Clear();
             float dt = 1f / 60f;
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;
@@ -74,6 +75,8 @@ namespace UnityEngine {
             Time.rt += dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.t += Time.deltaTime;
+            for (int i = Lines.Count - 1; i >= 0; i--)
+                if (lineEnds[i] < Time.ut) { Lines.RemoveAt(i); lineEnds.RemoveAt(i); }
             Life.RunStarts();
             fixedLeft += Time.deltaTime;
             while (Time.fixedDeltaTime > 0 && fixedLeft >= Time.fixedDeltaTime - 1e-7) {
@@ -104,6 +107,12 @@ namespace UnityEngine {
                 if (op != null) op.isDone = true;
             }
             Life.inFrame = false;
+        }
+
+        // Debug.DrawLine: the line stays drawn for duration seconds (0: this frame only).
+        internal static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) {
+            Lines.Add((start, end, color));
+            lineEnds.Add(Time.ut + duration);
         }
 
         public static void Frames(int n) {

@@ -123,6 +123,9 @@ namespace VoxelBusters.NativePlugins {
         }
 
         public void CancelAllLocalNotification() {
+            if (Scheduled.Count > 0) {
+                EngineHost.Log("[Notifications] cancelled " + Scheduled.Count);
+            }
             Scheduled.Clear();
         }
 
@@ -145,13 +148,14 @@ namespace VoxelBusters.NativePlugins {
         }
     }
 
+    // The sheet is closed by the user on the next frame, after the caller has gone on.
     public class Sharing {
         public readonly List<ShareSheet> Shown = new List<ShareSheet>();
 
         public void ShowView(ShareSheet sheet, Action<eShareResult> onCompletion) {
             Shown.Add(sheet);
             EngineHost.Log("[Sharing] " + sheet.Text + " " + sheet.URL + (sheet.Image != null ? " +image" : "") + (sheet.HasScreenShot ? " +screenshot" : ""));
-            onCompletion?.Invoke(eShareResult.CLOSED);
+            SdkStandIns.NextFrame("Sharing", () => onCompletion?.Invoke(eShareResult.CLOSED));
         }
     }
 
