@@ -213,6 +213,7 @@ public class DataManager : MonoBehaviour {
 			curCoins = 0;
 			showTutor = true;
 			firstLootbox = true;
+			SetGunSkin (curGun, curSkin, 1);
 			SPlayerPrefs.SetBool (KEY_GAME_FIRST_RUN, true);
 			vibroMute = !TapticManager.IsSupport ();
 	}

@@ -29,7 +29,10 @@ public class ShopTests : GameTest {
     [Fact]
     public void BuyingASkinTakesItsPriceAndEquipsIt() {
         dm.curCoins = 700;
-        Run("click StartCanvasController.OpenShop", "click HorizontalScroll.NextItem", "click GunUIController.TouchedSkin 1");
+        Run("click StartCanvasController.OpenShop");
+        Assert.Equal("SelectedBtn", Shown());
+        Assert.Equal("none", LockIcon(0));
+        Run("click HorizontalScroll.NextItem", "click GunUIController.TouchedSkin 1");
         Assert.Equal("BuyBtn", Shown());
         Assert.Equal("500", GameObject.Find(UI + "BuyBtn/Text").GetComponent<Text>().text);
         Run("click GunUIController.BuySkin", "frames 40");
