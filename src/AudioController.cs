@@ -1,23 +1,14 @@
 using UnityEngine;
 
 // The game's sounds and music: each sound is printed as "[sound] name" unless sound is muted. Kept across scenes.
-public class AudioController : MonoBehaviour {
-    static AudioController _instance;
+public class AudioController : Singleton<AudioController> {
     bool soundMuted, musicMuted;
     string music = "";
     float musicTime, musicStart;
 
     public static AudioController instance {
         get {
-            if (_instance == null) {
-                _instance = FindObjectOfType<AudioController>();
-                if (_instance == null) {
-                    GameObject go = new GameObject("AudioController");
-                    _instance = go.AddComponent<AudioController>();
-                }
-                DontDestroyOnLoad(_instance.gameObject);
-            }
-            return _instance;
+            return Instance;
         }
     }
 

@@ -3,21 +3,12 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // The curtain between scenes: closed covers the screen, open shows it. Kept across scenes.
-public class GlobalSplash : MonoBehaviour {
-    static GlobalSplash _instance;
+public class GlobalSplash : Singleton<GlobalSplash> {
     Image curtain;
 
     public static GlobalSplash instance {
         get {
-            if (_instance == null) {
-                _instance = FindObjectOfType<GlobalSplash>();
-                if (_instance == null) {
-                    GameObject go = new GameObject("GlobalSplash");
-                    _instance = go.AddComponent<GlobalSplash>();
-                }
-                DontDestroyOnLoad(_instance.gameObject);
-            }
-            return _instance;
+            return Instance;
         }
     }
 

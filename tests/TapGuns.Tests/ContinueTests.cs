@@ -21,6 +21,7 @@ public class ContinueTests : GameTest {
         Run("frames 60");
     }
 
+    // A new process on a device that has had no ad fill since it started: no network holds a video.
     void RestartWithoutFill() {
         Restart();
         AdFill.Available = false;
