@@ -14,6 +14,7 @@ public static class Program {
 
     public static void Main(string[] args) {
         string folder = Environment.GetEnvironmentVariable("TAPGUNS_PREFS") ?? Path.Combine(Directory.GetCurrentDirectory(), ".tapguns");
+        AdFill.Available = Environment.GetEnvironmentVariable("TAPGUNS_NO_FILL") == null;
         Start(folder);
         Console.WriteLine("Tap Guns: scene N | frames N | touch [x y] | release | click Type.Method [arg] | focus on|off | show");
         string line;
