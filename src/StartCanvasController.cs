@@ -31,12 +31,14 @@ public class StartCanvasController : MonoBehaviour
     {
         DataManager.OnCoinsChanged += UpdateCoins;
         DataManager.MembershipNodeRequest += ShowMembership;
+        DataManager.OnSubscriptionChecked += GetMemberCoins;
     }
 
     void OnDisable()
     {
         DataManager.OnCoinsChanged -= UpdateCoins;
         DataManager.MembershipNodeRequest -= ShowMembership;
+        DataManager.OnSubscriptionChecked -= GetMemberCoins;
     }
 
     void Start()
@@ -106,6 +108,15 @@ public class StartCanvasController : MonoBehaviour
             chestScreenGO.SetActive(false);
             OpenShop();
         }
+    }
+
+    // The member's daily bonus: counted up on the menu, and paid once.
+    void GetMemberCoins()
+    {
+        int amount = dm.memberCoins;
+        dm.memberCoins = 0;
+        dm.curCoins += amount;
+        StartCoroutine(CountCoins(dm.curCoins - amount, dm.curCoins));
     }
 
     public void SkinBought(int cost)

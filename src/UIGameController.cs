@@ -11,9 +11,42 @@ public class UIGameController : MonoBehaviour {
     [SerializeField] GameObject handTutor;
     [SerializeField] Image closer;
     [SerializeField] Color closerColor = new Color(0, 0, 0, 0.7f);
+    [SerializeField] UIPopUpScript coinsScreen;
+    [SerializeField] GameObject membershipScreenGO;
+    [SerializeField] ContinueController cc;
 
     void Awake() {
         instance = this;
+    }
+
+    void OnEnable() {
+        DataManager.OnCoinsChanged += UpdateCoins;
+        DataManager.MembershipNodeRequest += ShowMembership;
+        ContinueController.ContinueOpenShop += OpenCoins;
+    }
+
+    void OnDisable() {
+        DataManager.OnCoinsChanged -= UpdateCoins;
+        DataManager.MembershipNodeRequest -= ShowMembership;
+        ContinueController.ContinueOpenShop -= OpenCoins;
+    }
+
+    void UpdateCoins() {
+        UpdateCoinsLabel(DataManager.instance.curCoins);
+    }
+
+    void ShowMembership() {
+        membershipScreenGO.SetActive(true);
+    }
+
+    // Too few coins to revive: the coins screen, and on its closing the continue popup's countdown again.
+    void OpenCoins() {
+        coinsScreen.gameObject.SetActive(true);
+    }
+
+    public void CloseCoins() {
+        coinsScreen.CloseNode();
+        cc.AppearAfterShop();
     }
 
     public void UpdateCoinsLabel(int coins) {

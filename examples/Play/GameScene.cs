@@ -71,7 +71,7 @@ public static class GameScene {
         GameObject hand = Picture("HandTutor", canvas.transform).gameObject;
         Label("HandTutorText", hand.transform, "TAP TO SHOOT");
         Image closer = Picture("Closer", canvas.transform, false);
-        SceneKit.Add<UIGameController>(canvas, "coinsText", coinsText, "bulletsText", bulletsText, "stars", stars,
+        UIGameController ugc = SceneKit.Add<UIGameController>(canvas, "coinsText", coinsText, "bulletsText", bulletsText, "stars", stars,
             "handTutor", hand, "closer", closer);
 
         GameObject gunBulletsGO = Ui("GunBullets", canvas.transform);
@@ -109,6 +109,18 @@ public static class GameScene {
             "closerImage", Picture("ContinueTimer", panel), "glitchImage", Picture("ContinueGlitch", panel),
             "buyBtnRT", buy, "buyBigBtnRT", buyBig, "watchBtnRT", watch, "noBtnRT", no,
             "coinsGO", Ui("ContinueCoins", panel, false), "starsGO", Ui("ContinueStars", panel));
+
+        // The coins screen, opened when there are too few coins to revive, and the membership screen.
+        GameObject coins = Ui("CoinsScreen", canvas.transform, false);
+        UIPopUpScript popUp = SceneKit.Add<UIPopUpScript>(coins, "ease", DG.Tweening.Ease.OutBack, "withSound", true);
+        Label("Text", coins.transform, "COINS");
+        Btn("CloseBtn", coins.transform).GetComponent<Button>().onClick.AddListener(ugc.CloseCoins);
+        GameObject member = Ui("MembershipScreen", canvas.transform, false);
+        MembershipScript membership = member.AddComponent<MembershipScript>();
+        SceneKit.Add<NodeScaleOpenScript>(Ui("Panel", member.transform));
+        Label("MembershipText", member.transform, "MEMBERSHIP");
+        Btn("CloseBtn", member.transform).GetComponent<Button>().onClick.AddListener(membership.Close);
+        SceneKit.Set(ugc, "coinsScreen", popUp, "membershipScreenGO", member, "cc", cc);
 
         SceneKit.Go("EventSystem").AddComponent<EventSystem>();
 

@@ -145,6 +145,7 @@ public static class MenuScene {
         member.SetActive(false);
         MembershipScript membership = member.AddComponent<MembershipScript>();
         SceneKit.Add<NodeScaleOpenScript>(Ui("Panel", member.transform));
+        Label("MembershipText", member.transform, "MEMBERSHIP");
         Btn("CloseBtn", member.transform, membership.Close, new Vector2(420f, 700f));
 
         SceneKit.Set(scc, "startScreenGO", start, "shopScreenGO", shop, "chestScreenGO", chest, "coinsScreenGO", coins,

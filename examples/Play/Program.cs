@@ -88,7 +88,7 @@ public static class Program {
         }
     }
 
-    // A UI button: calls that public method on the active component of that type.
+    // A UI button: calls that public method on the active component of that type; a static method needs no component.
     public static object Click(string target, string arg) {
         string typeName = target.Substring(0, target.LastIndexOf('.'));
         string methodName = target.Substring(typeName.Length + 1);
@@ -96,12 +96,15 @@ public static class Program {
         if (type == null) {
             throw new ArgumentException("no type " + typeName);
         }
-        object component = typeof(EngineHost).GetMethod("FindAll").MakeGenericMethod(type).Invoke(null, null);
-        object first = ((System.Collections.IEnumerable)component).Cast<object>().FirstOrDefault();
-        if (first == null) {
-            throw new ArgumentException("no active " + typeName);
+        MethodInfo m = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public).First(x => x.Name == methodName && x.GetParameters().Length == (arg == null ? 0 : 1) || x.Name == methodName && x.GetParameters().Length == 1 && typeof(BaseEventData).IsAssignableFrom(x.GetParameters()[0].ParameterType));
+        object first = null;
+        if (!m.IsStatic) {
+            object component = typeof(EngineHost).GetMethod("FindAll").MakeGenericMethod(type).Invoke(null, null);
+            first = ((System.Collections.IEnumerable)component).Cast<object>().FirstOrDefault();
+            if (first == null) {
+                throw new ArgumentException("no active " + typeName);
+            }
         }
-        MethodInfo m = type.GetMethods(BindingFlags.Instance | BindingFlags.Public).First(x => x.Name == methodName && x.GetParameters().Length == (arg == null ? 0 : 1) || x.Name == methodName && x.GetParameters().Length == 1 && typeof(BaseEventData).IsAssignableFrom(x.GetParameters()[0].ParameterType));
         object[] values = new object[m.GetParameters().Length];
         if (values.Length == 1) {
             Type p = m.GetParameters()[0].ParameterType;

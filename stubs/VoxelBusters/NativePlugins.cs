@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 namespace VoxelBusters.NativePlugins {
@@ -102,7 +103,12 @@ namespace VoxelBusters.NativePlugins {
     }
 
     public class NotificationService {
-        public NotificationType GrantedTypes;
+        // The phone keeps what the user granted across runs: here in a file beside the prefs.
+        public NotificationType GrantedTypes {
+            get { return File.Exists(GrantedFile) ? Enum.Parse<NotificationType>(File.ReadAllText(GrantedFile)) : NotificationType.None; }
+            set { Directory.CreateDirectory(Application.persistentDataPath); File.WriteAllText(GrantedFile, value.ToString()); }
+        }
+        static string GrantedFile => Path.Combine(Application.persistentDataPath, "notifications.txt");
         public readonly List<CrossPlatformNotification> Scheduled = new List<CrossPlatformNotification>();
         int lastId;
 

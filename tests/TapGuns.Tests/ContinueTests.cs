@@ -37,6 +37,7 @@ public class ContinueTests : GameTest {
 
         Run("click ContinueController.Buy", "frames 30");
         Assert.Equal(70, dm.curCoins);
+        Assert.Equal("70", Label("CoinsText"));
         Assert.Equal(GameController.GameState.Playing, GameController.instance.gState);
         Assert.Equal(Camera.main.transform.position.y, gun.transform.position.y, 1);
         float y = gun.transform.position.y;
@@ -53,15 +54,19 @@ public class ContinueTests : GameTest {
         Run("frames 60");
         Assert.NotNull(Label("Title"));
 
+        // Too few coins: the coins screen stops the countdown, and closing it starts the countdown again.
         Restart();
-        bool shop = false;
-        ContinueController.ContinueOpenShop += () => shop = true;
         Fall(20);
         Run("click ContinueController.Buy", "frames 600");
-        Assert.True(shop);
+        Assert.Equal("COINS", Label("Text"));
         Assert.Equal(20, dm.curCoins);
         Assert.False(Logged("[sound] defeat"));
         Assert.Equal(GameController.GameState.GameOver, GameController.instance.gState);
+        Run("click UIGameController.CloseCoins", "frames 300");
+        Assert.Null(Label("Text"));
+        Assert.False(Logged("[sound] defeat"));
+        Run("frames 40");
+        Assert.True(Logged("[sound] defeat"));
     }
 
     [Fact]

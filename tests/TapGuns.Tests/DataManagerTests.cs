@@ -53,6 +53,10 @@ public class DataManagerTests : GameTest {
         Restart();
         Assert.Equal(new object[] { 120, 7, true, true, true, false },
             new object[] { dm.curCoins, dm.curLevel, dm.soundMute, dm.musicMute, dm.vibroMute, dm.notifyMute });
+        // The device keeps the permission: the notices come with no new prompt.
+        Run("focus off");
+        Assert.Equal(3, notices.Scheduled.Count);
+        Assert.False(Logged("[Notifications] granted"));
         Run("scene 2", "frames 60", "touch", "frames 30", "release", "frames 30");
         Assert.False(Logged("[sound]"));
         Assert.False(Logged("[music] game"));
@@ -121,9 +125,15 @@ public class DataManagerTests : GameTest {
         Run("focus off", "focus on");
         Assert.Equal(3, dm.runCount);
         dm.reviveOpened = false;
-        Run("focus off", "focus on", "focus off", "focus on", "focus off", "focus on");
+
+        // During a level: it opens there too, and while it is up a touch fires nothing.
+        Run("scene 2", "frames 60", "focus off", "focus on", "focus off", "focus on", "focus off", "focus on");
         Assert.Equal(6, dm.runCount);
         Assert.NotNull(Find<MembershipScript>());
+        Run("touch", "release");
+        Assert.False(Logged("[sound] shoot"));
+        Run("click MembershipScript.Close", "touch", "release");
+        Assert.True(Logged("[sound] shoot"));
 
         dm.SubscriptionExpirationUTCTime = DateTime.UtcNow.AddDays(7);
         Restart();
@@ -162,15 +172,21 @@ public class DataManagerTests : GameTest {
         int toMidnight = (int)(DateTime.Now.AddDays(1).Date - DateTime.Now).TotalSeconds;
         AssertNear(toMidnight, tm.FireTimeWithTimeInterval(0, key));
 
+        // The menu pays the bonus into the wallet, counting it up, once.
+        int bonus = Def<int>("SubscriptionDailyBonus");
         tm.ResetTimeStampForKey(key, -1);
-        Run("click DataManager.CheckSubscription");
-        Assert.Equal(Def<int>("SubscriptionDailyBonus"), dm.memberCoins);
+        Run("click DataManager.CheckSubscription", "frames 60");
+        Assert.Equal(bonus, dm.curCoins);
+        Assert.Equal(bonus.ToString(), Label("CoinsText"));
+        Assert.Equal(0, dm.memberCoins);
         Assert.Equal(1, checkedEvents);
         AssertNear(toMidnight, tm.FireTimeWithTimeInterval(0, key));
 
         tm.ResetTimeStampForKey(key, -Def<int>("InSecondsDay") - 1);
         Restart();
-        Assert.Equal(2 * Def<int>("SubscriptionDailyBonus"), dm.memberCoins);
+        Assert.Equal(3 * bonus, dm.curCoins);
+        Restart();
+        Assert.Equal(3 * bonus, dm.curCoins);
 
         dm.SubscriptionExpirationUTCTime = DateTime.UtcNow.AddMinutes(-1);
         Restart();

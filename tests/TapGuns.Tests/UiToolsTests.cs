@@ -84,6 +84,15 @@ public class UiToolsTests : GameTest {
     }
 
     [Fact]
+    public void TheDeviceHelpersAnswerThroughTheirJavaClassesInEitherScene() {
+        Assert.Equal(3f, Program.Click("HMDeviceInfo.get_screenScaleFactor", null));
+        Run("scene 2");
+        Assert.Equal(true, Program.Click("HMNotifications.ResetAppIconBadge", null));
+        Assert.True(Logged("ResetAppIconBadge activity: com.unity3d.player.UnityPlayerActivity"));
+        Assert.True(Logged("[HMNotifications] app icon badge cleared"));
+    }
+
+    [Fact]
     public void TheEditorToolsLogASectionSetAGunsCentreAndDrawLines() {
         SceneKit.Add<SectionReader>(SceneKit.Go("SectionReader"), "section", Resources.Load<TextAsset>("Sections/1a"));
         Gun gun = Object.Instantiate(GameAssets.Guns.guns[0].gun);
