@@ -155,6 +155,7 @@ namespace ELBELIA {
 		void RequestInterstitial(AdColony.InterstitialAd ad_) {
 			DebugLog("Ads.OnRequestInterstitial called");
 			Ad = ad_;
+			failsCount = 2;
 		}
 		
 		void RequestInterstitialFailed() {

@@ -52,7 +52,7 @@ namespace ELBELIA {
 			this.DebugLog("Init Banner with sdkKey: " + this._sdkKey);
 			
 			if(parameters.Length > 1) {
-				this._bannerReloadTime = float.Parse(parameters[1]);
+				this._bannerReloadTime = float.Parse(parameters[1], System.Globalization.CultureInfo.InvariantCulture);
 				
 				this.DebugLog("reload time:" + this._bannerReloadTime + ", parameter: " + parameters[1]);
 			}

@@ -19,7 +19,7 @@ namespace ELBELIA {
 				this._appId = parameters[1];
 				
 				if(parameters.Length > 2)
-					this._revenueMultiplier = float.Parse(parameters[2]);
+					this._revenueMultiplier = float.Parse(parameters[2], System.Globalization.CultureInfo.InvariantCulture);
 				
 				this.DebugLog("Init Tracking with api key: " + this._apiKey + ", app id: " + this._appId+", revenue multiplier: " + this._revenueMultiplier);
 							
@@ -40,7 +40,7 @@ namespace ELBELIA {
 			
 			Dictionary<string, string> eventValue = new Dictionary<string, string>();
 			eventValue.Add("af_currency", currencyCode);
-			eventValue.Add("af_revenue", (revenue * this._revenueMultiplier).ToString());
+			eventValue.Add("af_revenue", (revenue * this._revenueMultiplier).ToString(System.Globalization.CultureInfo.InvariantCulture));
 			eventValue.Add("af_quantity", "1");
 			
 			AppsFlyer.trackRichEvent("af_purchase", eventValue);

@@ -11,11 +11,13 @@ namespace ELBELIA {
 		private string _imagePlacementId;
 		private bool _imageLoaded = false;
 		private bool _imageClosed = false;
+		private int _imageTryReload = 1;
 		private InterstitialAd interstitialAd;
 
 		private string _videoPlacementId;
 		private bool _videoLoaded = false;
 		private bool _videoClosed = false;
+		private int _videoTryReload = 1;
 		private bool _rewardsReceived = false;
 		private RewardedVideoAd rewardedVideo;
 		
@@ -71,7 +73,7 @@ namespace ELBELIA {
 			this.DebugLog("Init Banner with bannerPlacementId: " + this._bannerPlacementId);
 
 			if(parameters.Length > 1) {
-				this._bannerReloadTime = float.Parse(parameters[1]);
+				this._bannerReloadTime = float.Parse(parameters[1], System.Globalization.CultureInfo.InvariantCulture);
 				
 				this.DebugLog("reload time:" + this._bannerReloadTime + ", parameter: " + parameters[1]);
 			}
@@ -197,12 +199,18 @@ namespace ELBELIA {
 			interstitialAd.InterstitialAdDidLoad = () => {
 				DebugLog("Image ad loaded.");
 				_imageLoaded = true;
+				_imageTryReload = 1;
 			};
 			interstitialAd.InterstitialAdDidFailWithError = (string error) => {
 				DebugLog("Image ad failed to load with error: " + (error == null ? "null" : error));
 				
 				interstitialAd.Dispose();
 				interstitialAd = null;
+				
+				if(_imageTryReload > 0) {
+					_imageTryReload--;
+					InitImageWithUnitId(this._imagePlacementId);
+				}
 			};
 			interstitialAd.InterstitialAdWillLogImpression = () => {
 				DebugLog("Image ad logged impression.");
@@ -253,6 +261,7 @@ namespace ELBELIA {
 			rewardedVideo.RewardedVideoAdDidLoad = delegate () {
 				DebugLog("Video ad loaded.");
 				_videoLoaded = true;
+				_videoTryReload = 1;
 			};
 			rewardedVideo.RewardedVideoAdComplete = delegate () {
 				DebugLog("Video ad complete.");
@@ -263,6 +272,11 @@ namespace ELBELIA {
 				
 				rewardedVideo.Dispose();
 				rewardedVideo = null;
+				
+				if(_videoTryReload > 0) {
+					_videoTryReload--;
+					InitVideoWithUnitId(this._videoPlacementId);
+				}
 			};
 			rewardedVideo.RewardedVideoAdWillLogImpression = () => {
 				DebugLog("Video ad logged impression.");
@@ -288,6 +302,8 @@ namespace ELBELIA {
 
 				if(!_videoClosed) {
 					_videoClosed = true;
+					
+					if(_rewardsReceived) this.RewardsReceived(startedPlaceId);
 					
 					AdFinished(startedPlaceId);
 					
@@ -339,7 +355,7 @@ namespace ELBELIA {
 
 		override public void InitTracking(string[] parameters) {
 			if (parameters != null && parameters.Length > 0) {
-				this._revenueMultiplier = float.Parse(parameters[0]);
+				this._revenueMultiplier = float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			this.DebugLog("Init Tracking, revenue multiplier: " + this._revenueMultiplier);

@@ -27,6 +27,7 @@ namespace ELBELIA
         }
 
         int tryReload = 1;
+        int tryReloadImage = 1;
         
         void InitMobileAds(string appId)
         {
@@ -240,6 +241,7 @@ namespace ELBELIA
         public void ImageLoaded(object sender, EventArgs args)
         {
             DebugLog("Image loaded.");
+            tryReloadImage = 1;
         }
 
         public void ImageFailedToLoad(object sender, AdFailedToLoadEventArgs args)
@@ -249,6 +251,12 @@ namespace ELBELIA
             var interstitial = interstitialImage;
             interstitialImage = null;
             interstitial.Destroy();   
+
+            if (tryReloadImage > 0)
+            {
+                tryReloadImage--;
+                InitImageWithUnitId(_imageUnitId);
+            }
         }
 
         public void ImageOpened(object sender, EventArgs args)
@@ -285,6 +293,7 @@ namespace ELBELIA
         public void VideoLoaded(object sender, EventArgs args)
         {
             DebugLog("Video loaded.");
+            tryReload = 1;
         }
 
         public void VideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
@@ -395,9 +404,9 @@ namespace ELBELIA
                 return;
             }
 
+            _bannerLoaded = true;
             if (bannerView != null && _bannerState == 0)
             {
-                _bannerLoaded = true;
                 bannerView.Show();
                 _bannerState = (_bannerPosition == 0) ? 1 : -1;
                 AdBannerShown(_bannerPosition);

@@ -233,7 +233,7 @@ namespace ELBELIA
             BannerOptions options = new BannerOptions();
             options.showCallback =  OnBannerShown;
             options.hideCallback = OnBannerHidden;
-            Advertisement.Banner.Show(_placementBanner);
+            Advertisement.Banner.Show(_placementBanner, options);
             if (_bannerState == 0)
             {
                 _bannerState = (_bannerPosition == 0) ? 1 : -1;
@@ -337,7 +337,7 @@ namespace ELBELIA
         {
             if (parameters != null && parameters.Length > 0)
             {
-                _revenueMultiplier = float.Parse(parameters[0]);
+                _revenueMultiplier = float.Parse(parameters[0], System.Globalization.CultureInfo.InvariantCulture);
             }
 
             DebugLog("Init Tracking, revenue multiplier: " + _revenueMultiplier);

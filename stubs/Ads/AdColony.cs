@@ -37,8 +37,9 @@ namespace AdColony {
         }
 
         public static void RequestInterstitialAd(string zoneId, AdOptions adOptions) {
-            EngineHost.Log("[AdColony] request " + zoneId + (AdFill.Available ? " filled" : " no fill"));
-            if (AdFill.Available) {
+            bool filled = AdFill.Available;
+            EngineHost.Log("[AdColony] request " + zoneId + (filled ? " filled" : " no fill"));
+            if (filled) {
                 OnRequestInterstitial?.Invoke(new InterstitialAd { ZoneId = zoneId });
             } else {
                 OnRequestInterstitialFailed?.Invoke();

@@ -50,17 +50,26 @@ namespace UnityEngine.Advertisements {
                 }
             }
 
-            public static void Show(string placementId) {
-                if (isLoaded) EngineHost.Log("[UnityAds] banner " + placementId + " shown");
+            internal static Action hidden;
+
+            public static void Show(string placementId, BannerOptions options) {
+                if (!isLoaded) return;
+                EngineHost.Log("[UnityAds] banner " + placementId + " shown");
+                hidden = options?.hideCallback;
+                options?.showCallback?.Invoke();
             }
 
             public static void Hide() {
                 EngineHost.Log("[UnityAds] banner hidden");
+                Action callback = hidden;
+                hidden = null;
+                callback?.Invoke();
             }
         }
 
         internal static void Reset() {
             isInitialized = Banner.isLoaded = false;
+            Banner.hidden = null;
         }
     }
 }

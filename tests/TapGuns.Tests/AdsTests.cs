@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using ELBELIA;
 using Facebook.Unity;
+using UnityEngine;
 using UnityEngine.Analytics;
 using Xunit;
 
@@ -74,12 +76,37 @@ public class AdsTests : GameTest {
         Assert.Empty(answers);
     }
 
+    // Each time a video's next load fails once (here Google, Facebook, AdColony in turn), the network loads again.
+    [Fact]
+    public void ANetworkWhoseLoadFailsOnceLoadsAgain() {
+        List<AdNetwork> networks = AdsManager.Instance.networks;
+        EngineHost.Log = line => {
+            log.Add(line);
+            if (line.EndsWith(" no fill")) AdFill.Available = true;
+        };
+        foreach (int i in new[] { 1, 2, 4 }) {
+            for (int played = 0; played < 3; played++) {
+                AdFill.Available = false;
+                Assert.True(networks[i].PlayAd("rewarded", "video"));
+                Run("frames 2");
+                Assert.True(networks[i].IsAdAvailable("rewarded", "video"));
+            }
+        }
+    }
+
     [Fact]
     public void ABannerIsShownAndCancelledAndAVideoHidesIt() {
         AdsManager ads = AdsManager.Instance;
         ads.ShowBanner();
         Assert.True(Logged(GoogleBanner + " shown at Top"));
         Assert.True(Logged("Ads: banner of NetworkGoogle shown at the top"));
+        ads.CancelBanner();
+        Assert.True(Logged(GoogleBanner + " removed"));
+
+        // Asked for again while it is shown, it is still removed on cancel.
+        ads.ShowBanner();
+        ads.ShowBanner();
+        log.Clear();
         ads.CancelBanner();
         Assert.True(Logged(GoogleBanner + " removed"));
 
@@ -125,5 +152,20 @@ public class AdsTests : GameTest {
         Assert.Contains(AppsFlyer.Tracked, e => e.Name == "af_level" && e.Value == "0");
         Assert.Contains(FB.Logged, e => e.Kind == "LogAppEvent" && e.Name == "level");
         Assert.Contains(Analytics.Sent, e => e.Kind == "CustomEvent" && e.Name == "level");
+    }
+
+    [Fact]
+    public void UnderACommaDecimalLocaleTheSettingsAreReadAsWritten() {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try {
+            Restart();
+            List<AdNetwork> networks = AdsManager.Instance.networks;
+            Assert.Equal(new[] { 0.7f, 1f, 0.7f, 1f, 1f, 0.7f }, networks.Select(n => n._revenueMultiplier));
+            networks[0].TrackPurchase("coins", 2f, "USD");
+            Assert.Equal("1.4", AppsFlyer.Tracked.Single(e => e.Name == "af_purchase").Values["af_revenue"]);
+        } finally {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }
