@@ -7,6 +7,8 @@ namespace ELBELIA {
 		private string _listenerName;
 		private bool _configured = false;
 		private bool _rewardsReceived = false;
+		private int _imageTryReload = 1;
+		private int _videoTryReload = 1;
 
 		public NetworkApplovin(GameObject handler, NetworkParams[] parameters) {
 			_listenerName = handler.name;
@@ -178,10 +180,15 @@ namespace ELBELIA {
 			this.DebugLog ("onAppLovinEventReceived: " + ev);
 			if (ev.Contains ("LOADEDINTER")) {
 				this.DebugLog ("Image was successfully loaded.");
+				_imageTryReload = 1;
 				// An interstitial ad was successfully loaded and can now be shown.
 			} else if (ev.Equals ("LOADINTERFAILED")) {
 				this.DebugLog ("Image failed to load.");
 				// An interstitial ad failed to load.
+				if(_imageTryReload > 0) {
+					_imageTryReload--;
+					AppLovin.PreloadInterstitial();
+				}
 			} else if (ev.Contains ("DISPLAYEDINTER")) {
 				this.DebugLog ("Image was shown.");
 				// An interstitial ad was displayed.
@@ -194,10 +201,15 @@ namespace ELBELIA {
 				AppLovin.PreloadInterstitial();
 			} else if (ev.Contains ("LOADEDREWARDED")) {
 				this.DebugLog ("Video was successfully loaded.");
+				_videoTryReload = 1;
 				// A rewarded video was successfully loaded.
 			} else if (ev.Contains ("LOADREWARDEDFAILED")) {
 				this.DebugLog ("Video failed to load.");
 				// A rewarded video failed to load.
+				if(_videoTryReload > 0) {
+					_videoTryReload--;
+					AppLovin.LoadRewardedInterstitial();
+				}
 			} else if (ev.Contains ("REWARDAPPROVEDINFO")) {
 				this.DebugLog ("Video finished.");
 				_rewardsReceived = true;

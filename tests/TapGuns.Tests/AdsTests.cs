@@ -76,15 +76,15 @@ public class AdsTests : GameTest {
         Assert.Empty(answers);
     }
 
-    // Each time a video's next load fails once (here Google, Facebook, AdColony in turn), the network loads again.
+    // Each time a video's next load fails once (here Google, Facebook, AppLovin, AdColony in turn), the network loads again.
     [Fact]
     public void ANetworkWhoseLoadFailsOnceLoadsAgain() {
         List<AdNetwork> networks = AdsManager.Instance.networks;
         EngineHost.Log = line => {
             log.Add(line);
-            if (line.EndsWith(" no fill")) AdFill.Available = true;
+            if (line.EndsWith(" no fill") || line.EndsWith("FAILED")) AdFill.Available = true;
         };
-        foreach (int i in new[] { 1, 2, 4 }) {
+        foreach (int i in new[] { 1, 2, 3, 4 }) {
             for (int played = 0; played < 3; played++) {
                 AdFill.Available = false;
                 Assert.True(networks[i].PlayAd("rewarded", "video"));
