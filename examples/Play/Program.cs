@@ -53,7 +53,7 @@ public static class Program {
                 break;
             case "touch":
                 if (w.Length > 2) {
-                    finger = new Vector2(float.Parse(w[1]), float.Parse(w[2]));
+                    finger = new Vector2(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture));
                 }
                 if (touching) {
                     EngineHost.MoveTouch(finger);
