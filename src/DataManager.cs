@@ -220,7 +220,7 @@ public class DataManager : MonoBehaviour {
 
 	public bool TermsAndPrivacyAccepted {
 			get {
-					return SPlayerPrefs.HasKey (KEY_TERMS_AND_PRIVACY_ACCEPTED);
+					return SPlayerPrefs.GetBool (KEY_TERMS_AND_PRIVACY_ACCEPTED, false);
 			}
 			set {
 					SPlayerPrefs.SetBool (KEY_TERMS_AND_PRIVACY_ACCEPTED, value);

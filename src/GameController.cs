@@ -108,6 +108,7 @@ public class GameController : MonoBehaviour {
     [SerializeField] GameObject stonePrefab;
     [SerializeField] GiraNotif giraNotif;
     bool stoneActive;
+    Coroutine stoneThrower;
 
     Jumper tempJumper;
 
@@ -249,7 +250,7 @@ public class GameController : MonoBehaviour {
     }
 
     void ChooseArenaSetup() {
-        int index = Random.Range(0, rooms.sceneSetups);
+        int index = Random.Range(1, rooms.sceneSetups + 1);
         if (dm.curArenaTheSame && dm.curArenaIndex == index) {
             if (dm.curArenaIndex == 1) {
                 index = 3;
@@ -273,7 +274,7 @@ public class GameController : MonoBehaviour {
         if (dm.curArenaIndex == 0) {
             dm.curArenaIndex = 1;
         } else {
-            dm.curArenaIndex = index + 1;
+            dm.curArenaIndex = index;
         }
         if (dm.curArenaIndex == 1) {
             rooms.ColorPreset1();
@@ -980,14 +981,15 @@ public class GameController : MonoBehaviour {
         if (!firstTap) {
             firstTap = true;
             gUI.RemoveTutor();
+            if (stoneThrower != null) StopCoroutine(stoneThrower);
 
             if (gType == GameType.Random) {
                 stoneActive = true;
-                StartCoroutine(StoneThrowerCoroutine());
+                stoneThrower = StartCoroutine(StoneThrowerCoroutine());
             } else if (gType == GameType.Maps) {
                 if (lg.giraOnLevel) {
                     stoneActive = true;
-                    StartCoroutine(StoneThrowerCoroutine());
+                    stoneThrower = StartCoroutine(StoneThrowerCoroutine());
                 }
             }
         }

@@ -16,6 +16,10 @@ public class GlobalSplash : Singleton<GlobalSplash> {
         if (curtain == null) {
             GameObject go = new GameObject("SplashCurtain");
             go.transform.SetParent(transform, false);
+            RectTransform rt = go.AddComponent<RectTransform>();
+            rt.anchorMin = Vector2.zero;
+            rt.anchorMax = Vector2.one;
+            rt.sizeDelta = Vector2.zero;
             curtain = go.AddComponent<Image>();
             curtain.color = new Color(0, 0, 0, 0);
             curtain.raycastTarget = false;

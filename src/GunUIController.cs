@@ -216,7 +216,7 @@ public class GunUIController : MonoBehaviour
             temp = "native";
         }
 
-        AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
+        using AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
         MyJavaClass.CallStatic("showKds", temp, 8);
 
         //If btn getig notif
@@ -373,7 +373,7 @@ public class GunUIController : MonoBehaviour
         else
         {
             scc.OpenCoins();
-            AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
+            using AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
             MyJavaClass.CallStatic("toast", "金币不足");
         }
     }
@@ -393,12 +393,12 @@ public class GunUIController : MonoBehaviour
     {
         if (PlayerPrefs.GetString("GAMETYPE") == "ONLINE")
         {
-            AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
+            using AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
             MyJavaClass.CallStatic("toast", "暂未开启广告");
         }
         else if (PlayerPrefs.GetString("GAMETYPE") == "AD")
         {
-            AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
+            using AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
             MyJavaClass.CallStatic("showKds", "video", 12, this.name + ",YbwBuyWatchSkinVideoFinished,ybwWatchSkin");
         }
     }
@@ -500,7 +500,7 @@ public class GunUIController : MonoBehaviour
         }
         else
         {
-            AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
+            using AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
             MyJavaClass.CallStatic("toast", "暂无广告");
         }
     }

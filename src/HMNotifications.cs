@@ -7,8 +7,8 @@ public class HMNotifications : MonoBehaviour
 	public static bool ResetAppIconBadge()
 	{
 		bool result = true;
-		AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject activity = player.GetStatic<AndroidJavaObject> ("currentActivity");
+		using AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		using AndroidJavaObject activity = player.GetStatic<AndroidJavaObject> ("currentActivity");
 		Debug.Log ("ResetAppIconBadge activity: " + activity);
 		result = deviceInfo.CallStatic<bool> ("clearAppIconBadge", activity);
 

@@ -344,7 +344,7 @@ public class HorizontalScroll : MonoBehaviour
 
     public void NextItem()
     {
-        var kaunity = new AndroidJavaClass("edu.Ka");
+        using var kaunity = new AndroidJavaClass("edu.Ka");
         var ifPhone = PlayerPrefs.GetString("PHONE");
         var kdtype = "native";
         if (ifPhone == "XIAOMI") kdtype = "interstitial";
@@ -361,7 +361,7 @@ public class HorizontalScroll : MonoBehaviour
 
     public void PrevItem()
     {
-        var kaunity = new AndroidJavaClass("edu.Ka");
+        using var kaunity = new AndroidJavaClass("edu.Ka");
         var ifPhone = PlayerPrefs.GetString("PHONE");
         var kdtype = "native";
         if (ifPhone == "XIAOMI") kdtype = "interstitial";

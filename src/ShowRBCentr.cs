@@ -22,7 +22,7 @@ public class ShowRBCentr : MonoBehaviour
     [EasyButtons.Button(EasyButtons.ButtonMode.AlwaysEnabled)]
     public void SetCenterMass()
     {
-        cm = transform.position - gun.transform.position;
+        cm = Quaternion.Inverse(gun.transform.rotation) * (transform.position - gun.transform.position);
         gun.centerOfMass = cm;
         gun.rb.centerOfMass = cm;
     }
@@ -32,7 +32,7 @@ public class ShowRBCentr : MonoBehaviour
         if(gun != null)
         {
             Gizmos.color = Color.yellow;
-            Gizmos.DrawSphere(gun.transform.position + gun.rb.centerOfMass, 0.1f);
+            Gizmos.DrawSphere(gun.rb.worldCenterOfMass, 0.1f);
 
         }
     }

@@ -80,11 +80,11 @@ namespace UnityEngine {
     }
 
     public sealed class RectTransform : Transform {
-        public Vector2 sizeDelta;
+        public Vector2 sizeDelta, anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition { get => lp; set => lp = new Vector3(value.x, value.y, lp.z); }
         internal override void CopyFrom(Transform t) {
             base.CopyFrom(t);
-            if (t is RectTransform r) sizeDelta = r.sizeDelta;
+            if (t is RectTransform r) { sizeDelta = r.sizeDelta; anchorMin = r.anchorMin; anchorMax = r.anchorMax; }
         }
     }
 }

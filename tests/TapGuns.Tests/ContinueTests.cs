@@ -46,6 +46,21 @@ public class ContinueTests : GameTest {
         Assert.True(gun.transform.position.y > y + 2);
     }
 
+    // Held still after a revival, the gun sees one thrower's warnings: at most three in 24 s.
+    [Fact]
+    public void ARevivalKeepsOneStoneThrower() {
+        Fall(120);
+        Run("click ContinueController.Buy", "frames 30", "touch", "release");
+        gun.rb.isKinematic = true;
+        int warnings = 0;
+        for (int i = 0; i < 1440; i++) {
+            bool shown = Label("GiraText") != null;
+            Run("frames 1");
+            warnings += !shown && Label("GiraText") != null ? 1 : 0;
+        }
+        Assert.InRange(warnings, 1, 3);
+    }
+
     [Fact]
     public void TheCountdownGoesToTheMenuUnlessTooFewCoinsStopIt() {
         Fall(20);

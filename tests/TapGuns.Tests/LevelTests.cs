@@ -66,6 +66,16 @@ public class LevelTests : GameTest {
         Assert.Matches(@"^17 - 3 - (21|41|61|81) ", past);
         Assert.Equal(sixth, Level(5));
         Assert.Equal(past, Level(200));
+
+        // The arena may come twice in a row, never three times.
+        int[] arenas = new int[6];
+        for (int i = 0; i < 6; i++) {
+            int last = dm.curArenaIndex;
+            Run("scene 2");
+            arenas[i] = dm.curArenaIndex;
+            Assert.Equal(last == arenas[i], dm.curArenaTheSame);
+            Assert.False(i > 1 && arenas[i] == arenas[i - 1] && arenas[i] == arenas[i - 2]);
+        }
     }
 
     [Fact]
@@ -73,6 +83,10 @@ public class LevelTests : GameTest {
         dm.showTutor = false;
         Run("scene 2", "frames 60", "touch");
         Assert.Equal("8/9", Label("BulletsText"));
+        RectTransform curtain = (RectTransform)GameObject.Find("SplashCurtain").transform;
+        Assert.Equal(Vector2.zero, curtain.anchorMin);
+        Assert.Equal(Vector2.one, curtain.anchorMax);
+        Assert.Equal(Vector2.zero, curtain.sizeDelta);
         Assert.True(Logged("[sound] shoot 0"));
         Assert.NotNull(GameObject.Find("Shell_1"));
         Run("frames 5");

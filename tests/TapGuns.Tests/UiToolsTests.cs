@@ -108,6 +108,9 @@ public class UiToolsTests : GameTest {
         Run("click ShowRBCentr.SetCenterMass");
         Assert.True((new Vector3(0.3f, 0.1f, 0f) - gun.rb.centerOfMass).magnitude < 1e-5f);
         Assert.Equal(gun.rb.centerOfMass, gun.centerOfMass);
+        gun.transform.eulerAngles = new Vector3(0f, 0f, 90f);
+        Run("click ShowRBCentr.SetCenterMass");
+        Assert.True((go.transform.position - gun.rb.worldCenterOfMass).magnitude < 1e-5f);
 
         // 360 lines of the normalised circle, squeezed in x and below; drawn for 100 s.
         Run("frames 60");
