@@ -105,16 +105,16 @@ public class ChestFreeOpener : MonoBehaviour {
             cache = "interstitial";
         else
             cache = "native";
-        ((AndroidJavaObject)new AndroidJavaClass("edu.Ka")).CallStatic("showKds", cache, 14);
+        using (AndroidJavaObject ka = new AndroidJavaClass("edu.Ka")) ka.CallStatic("showKds", cache, 14);
         ResetNode();
         StartCoroutine(OpenChestRoutine());
     }
 
     public void WatchVideo() {
         if (PlayerPrefs.GetString("GAMETYPE") == "ONLINE") {
-            ((AndroidJavaObject)new AndroidJavaClass("edu.Ka")).CallStatic("toast", "暂未开启广告");
+            using (AndroidJavaObject ka = new AndroidJavaClass("edu.Ka")) ka.CallStatic("toast", "暂未开启广告");
         } else if (PlayerPrefs.GetString("GAMETYPE") == "AD") {
-            ((AndroidJavaObject)new AndroidJavaClass("edu.Ka")).CallStatic("showKds", "video", 12, name + ",TelvotecWatchVideo,telvotecChest");
+            using (AndroidJavaObject ka = new AndroidJavaClass("edu.Ka")) ka.CallStatic("showKds", "video", 12, name + ",TelvotecWatchVideo,telvotecChest");
         }
     }
 
@@ -229,7 +229,7 @@ public class ChestFreeOpener : MonoBehaviour {
         if(str.Equals("telvotecChest"))
             StartCoroutine(OpenChestRoutine());
         else
-            ((AndroidJavaObject)new AndroidJavaClass("edu.Ka")).CallStatic("toast", "暂无广告");
+            using (AndroidJavaObject ka = new AndroidJavaClass("edu.Ka")) ka.CallStatic("toast", "暂无广告");
     }
 
     public void TelvotecWatchVideo(string str) {
@@ -240,6 +240,6 @@ public class ChestFreeOpener : MonoBehaviour {
             OpenChest();
         }
         else
-            ((AndroidJavaObject)new AndroidJavaClass("edu.Ka")).CallStatic("toast", "暂无广告");
+            using (AndroidJavaObject ka = new AndroidJavaClass("edu.Ka")) ka.CallStatic("toast", "暂无广告");
     }
 }

@@ -115,7 +115,7 @@ public class ContinueController : MonoBehaviour {
 			showType = "native";
 		}
 
-		new AndroidJavaClass ("edu.Ka").CallStatic ("showKds", showType, 13);
+		using (AndroidJavaClass ka = new AndroidJavaClass ("edu.Ka")) ka.CallStatic ("showKds", showType, 13);
 		DisappearAndClose ();
 	}
 

@@ -881,7 +881,7 @@ public class GameController : MonoBehaviour {
         if (dm.curLevel % 3 == 0) {
             Debug.Log("====>GameController.NextLvl==curLevel:" + dm.curLevel);
             if (PlayerPrefs.GetString("GAMETYPE") == "AD" && PlayerPrefs.GetString("PHONE") == "XIAOMI") {
-                AndroidJavaClass androidClass = new AndroidJavaClass("edu.Ka");
+                using AndroidJavaClass androidClass = new AndroidJavaClass("edu.Ka");
                 androidClass.CallStatic("showKds", new object[] { "video", 15});
 
             }
@@ -889,7 +889,7 @@ public class GameController : MonoBehaviour {
         if (dm.curLevel % 3 != 0) {
             Debug.Log("====>GameController.NextLvl==curLevel:" + dm.curLevel);
             if (PlayerPrefs.GetString("GAMETYPE") == "AD" && PlayerPrefs.GetString("PHONE") == "XIAOMI") {
-                AndroidJavaClass androidClass = new AndroidJavaClass("edu.Ka");
+                using AndroidJavaClass androidClass = new AndroidJavaClass("edu.Ka");
                 androidClass.CallStatic("showKds", "native", 16);
 
             }
