@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 5: the free chest on the menu.
+// The free chest on the menu.
 public class ChestTests : GameTest {
     const string Chest = "Canvas/ChestFreeOpener/";
     static readonly int FreeTime = (int)RSettings.GetInt("giftFreeTime");

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Issue 4: the continue popup after a fall, in scene 2 after the first level's tutorial.
+// The continue popup after a fall, in scene 2 after the first level's tutorial.
 public class ContinueTests : GameTest {
     Gun gun => Find<Gun>();
 

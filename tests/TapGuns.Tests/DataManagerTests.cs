@@ -4,7 +4,7 @@ using ELBELIA.TimeManagerSingleton;
 using VoxelBusters.NativePlugins;
 using Xunit;
 
-// Issue 7: DataManager's settings, leaving and coming back, timers, offers and sharing.
+// DataManager's settings, leaving and coming back, timers, offers and sharing.
 public class DataManagerTests : GameTest {
     static TimeManager tm => Singleton<TimeManager>.Instance;
 

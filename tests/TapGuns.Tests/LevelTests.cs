@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Issue 3: a level played from scene 2 with fingers and frames, and the first level's tutorial.
+// A level played from scene 2 with fingers and frames, and the first level's tutorial.
 public class LevelTests : GameTest {
     Gun gun => Find<Gun>();
 

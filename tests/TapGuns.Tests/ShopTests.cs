@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 6: the gun shop on the menu. Gun 1 (Revolver) sells coins_300, coins_500, coins_500, video_8, video_8, chest.
+// The gun shop on the menu. Gun 1 (Revolver) sells coins_300, coins_500, coins_500, video_8, video_8, chest.
 public class ShopTests : GameTest {
     const string UI = "Canvas/ShopScreen/GunUIController/";
     const string Scroll = "Canvas/ShopScreen/HorizontalScroll/";
