@@ -116,13 +116,13 @@ public class HorizontalScroll : MonoBehaviour
 
             maxOffset += horizontalOffset;
             
-            guns[i].transform.localScale = new Vector3(gunsRot[i].scaleFrom, gunsRot[i].scaleFrom, gunsRot[i].scaleFrom);;
+            guns[i].transform.localScale = new Vector3(gunsRot[i].scaleFrom, gunsRot[i].scaleFrom, gunsRot[i].scaleFrom);
 
             gunsSO.guns[i].gunMatUI.SetColor("_Color", mainColorOff);
             gunsSO.guns[i].gunMatUI.SetColor("_ToonColor", toonColorOff);
         }
         
-        guns[-locationIndex].transform.localScale = new Vector3(gunsRot[-locationIndex].scaleTo, gunsRot[-locationIndex].scaleTo, gunsRot[-locationIndex].scaleTo);;
+        guns[-locationIndex].transform.localScale = new Vector3(gunsRot[-locationIndex].scaleTo, gunsRot[-locationIndex].scaleTo, gunsRot[-locationIndex].scaleTo);
         
         gunsSO.guns[-locationIndex].gunMatUI.SetColor("_Color", Color.white);
         gunsSO.guns[-locationIndex].gunMatUI.SetColor("_ToonColor", Color.white);
@@ -154,7 +154,7 @@ public class HorizontalScroll : MonoBehaviour
         {
             guns[i].transform.parent = mainNode.transform;
 
-            guns[i].transform.localScale = new Vector3(gunsRot[i].scaleFrom, gunsRot[i].scaleFrom, gunsRot[i].scaleFrom);;
+            guns[i].transform.localScale = new Vector3(gunsRot[i].scaleFrom, gunsRot[i].scaleFrom, gunsRot[i].scaleFrom);
             
             guns[i].transform.localPosition = gunsPos[i];
             
@@ -256,7 +256,7 @@ public class HorizontalScroll : MonoBehaviour
     {
         guns[-locationIndex].transform.DOKill();
         guns[-locationIndex].transform.parent = mainNode.transform;
-        guns[-locationIndex].transform.localScale = new Vector3(gunsRot[-locationIndex].scaleTo,gunsRot[-locationIndex].scaleTo,gunsRot[-locationIndex].scaleTo);;
+        guns[-locationIndex].transform.localScale = new Vector3(gunsRot[-locationIndex].scaleTo,gunsRot[-locationIndex].scaleTo,gunsRot[-locationIndex].scaleTo);
         guns[-locationIndex].transform.localPosition = gunsPos[-locationIndex];
         
         gunsRot[-locationIndex].autoRotate = true;
@@ -287,23 +287,23 @@ public class HorizontalScroll : MonoBehaviour
             case ScrollState.Dragging:
             case ScrollState.Scrolling:
             {
-                float bb = -nodePointPos.x; // current node position
-                float bbb = 0.0f; // bounce limit
-                if (bb < minOffset && offset > 0)
+                float nodePos = -nodePointPos.x;
+                float bounce = 0.0f;
+                if (nodePos < minOffset && offset > 0)
                 {
-                    bbb = minOffset - bb;
+                    bounce = minOffset - nodePos;
                 }
-                else if (bb > maxOffset && offset < 0)
+                else if (nodePos > maxOffset && offset < 0)
                 {
-                    bbb = bb - maxOffset;
-                }
-
-                if (bbb > maxBounce)
-                {
-                    bbb = maxBounce;
+                    bounce = nodePos - maxOffset;
                 }
 
-                offset = offset * (maxBounce - bbb) / maxBounce;
+                if (bounce > maxBounce)
+                {
+                    bounce = maxBounce;
+                }
+
+                offset = offset * (maxBounce - bounce) / maxBounce;
  
                 nodePointPos.x += offset;
                 locationIndex = Mathf.FloorToInt((nodePointPos.x + horizontalOffset / 2) / horizontalOffset);
@@ -344,11 +344,10 @@ public class HorizontalScroll : MonoBehaviour
 
     public void NextItem()
     {
-        using var kaunity = new AndroidJavaClass("edu.Ka");
-        var ifPhone = PlayerPrefs.GetString("PHONE");
-        var kdtype = "native";
-        if (ifPhone == "XIAOMI") kdtype = "interstitial";
-        kaunity.CallStatic("showKds", kdtype, 8);
+        using var androidClass = new AndroidJavaClass("edu.Ka");
+        var adType = "native";
+        if (PlayerPrefs.GetString("PHONE") == "XIAOMI") adType = "interstitial";
+        androidClass.CallStatic("showKds", adType, 8);
         
             scrollState = ScrollState.Aligning;
             if (locationIndex >= -(guns.Count - 2))
@@ -361,11 +360,10 @@ public class HorizontalScroll : MonoBehaviour
 
     public void PrevItem()
     {
-        using var kaunity = new AndroidJavaClass("edu.Ka");
-        var ifPhone = PlayerPrefs.GetString("PHONE");
-        var kdtype = "native";
-        if (ifPhone == "XIAOMI") kdtype = "interstitial";
-        kaunity.CallStatic("showKds", kdtype, 8);
+        using var androidClass = new AndroidJavaClass("edu.Ka");
+        var adType = "native";
+        if (PlayerPrefs.GetString("PHONE") == "XIAOMI") adType = "interstitial";
+        androidClass.CallStatic("showKds", adType, 8);
         
             scrollState = ScrollState.Aligning;
             if (locationIndex <= -1)
