@@ -100,21 +100,21 @@ public class ChestFreeOpener : MonoBehaviour {
     }
 
     public void OpenChest() {
-        string cache;
+        string adType;
         if (PlayerPrefs.GetString("PHONE") == "XIAOMI")
-            cache = "interstitial";
+            adType = "interstitial";
         else
-            cache = "native";
-        using (AndroidJavaObject ka = new AndroidJavaClass("edu.Ka")) ka.CallStatic("showKds", cache, 14);
+            adType = "native";
+        using (AndroidJavaObject androidClass = new AndroidJavaClass("edu.Ka")) androidClass.CallStatic("showKds", adType, 14);
         ResetNode();
         StartCoroutine(OpenChestRoutine());
     }
 
     public void WatchVideo() {
         if (PlayerPrefs.GetString("GAMETYPE") == "ONLINE") {
-            using (AndroidJavaObject ka = new AndroidJavaClass("edu.Ka")) ka.CallStatic("toast", "暂未开启广告");
+            using (AndroidJavaObject androidClass = new AndroidJavaClass("edu.Ka")) androidClass.CallStatic("toast", "暂未开启广告");
         } else if (PlayerPrefs.GetString("GAMETYPE") == "AD") {
-            using (AndroidJavaObject ka = new AndroidJavaClass("edu.Ka")) ka.CallStatic("showKds", "video", 12, name + ",TelvotecWatchVideo,telvotecChest");
+            using (AndroidJavaObject androidClass = new AndroidJavaClass("edu.Ka")) androidClass.CallStatic("showKds", "video", 12, name + ",TelvotecWatchVideo,telvotecChest");
         }
     }
 
@@ -169,37 +169,37 @@ public class ChestFreeOpener : MonoBehaviour {
         pattern.sizeDelta = new Vector2(898f, 112f);
         closeBtn.gameObject.SetActive(false);
         claimBtnGO.SetActive(true);
-        int chance = RSettings.GetIntArray("Free_CHEST").Length;
-        int luckyPlz = RSettings.GetIntArray("Free_CHEST")[DataManager.instance.freeChestCount % chance];
+        int prizeCount = RSettings.GetIntArray("Free_CHEST").Length;
+        int prize = RSettings.GetIntArray("Free_CHEST")[DataManager.instance.freeChestCount % prizeCount];
         DataManager.instance.freeChestCount++;
-        if (luckyPlz == 2) {
-            List<string> g =  new List<string>();
+        if (prize == 2) {
+            List<string> coinSkins =  new List<string>();
             for (int i = 0; i < guns.guns.Length; i++)
             {
                 int gunIndex = guns.guns[i].globalIndex;
                 string[] skinsInfo = RSettings.GetString($"{guns.guns[i].name}_SKINS").Split(',');
                 for (int j = 0; j < guns.guns[i].skins.Length; j++)
                     if (skinsInfo[j].Contains("coins") && DataManager.instance.GetGunSkin(gunIndex, j) == 0)
-                        g.Add($"{i}-{j}");
+                        coinSkins.Add($"{i}-{j}");
             }
-            if (g.Count > 0) {
+            if (coinSkins.Count > 0) {
                 giftState = 1;
-                int idx = UnityEngine.Random.Range(0, g.Count);
-                int a = int.Parse(g[idx].Split('-')[0]);
-                int b = int.Parse(g[idx].Split('-')[1]);
-                Debug.Log($"{guns.guns[a].name}_{guns.guns[a].skins[b].index}");
-                gunMF.mesh = guns.guns[a].mesh;
-                gunChestMat.mainTexture = guns.guns[a].skins[b].skin;
-                gunChestMat.SetTexture("_ToonMask", guns.guns[a].materialMask);
+                int idx = UnityEngine.Random.Range(0, coinSkins.Count);
+                int gun = int.Parse(coinSkins[idx].Split('-')[0]);
+                int skin = int.Parse(coinSkins[idx].Split('-')[1]);
+                Debug.Log($"{guns.guns[gun].name}_{guns.guns[gun].skins[skin].index}");
+                gunMF.mesh = guns.guns[gun].mesh;
+                gunChestMat.mainTexture = guns.guns[gun].skins[skin].skin;
+                gunChestMat.SetTexture("_ToonMask", guns.guns[gun].materialMask);
                 sharingAddGO.gameObject.SetActive(false);
                 gunImg.gameObject.SetActive(true);
                 gunMF.transform.eulerAngles = Vector3.zero;
                 gunMF.transform.DORotate(new Vector3(0, 1825f, 0), 4f, RotateMode.LocalAxisAdd).SetEase(Ease.OutElastic, 1f, 1f);
                 gunChestMat.SetFloat("_Fade", 1);
                 gunChestMat.DOFloat(0, "_Fade", 4f);
-                DataManager.instance.SetGunSkin(a, b, 1);
-                AddToNotif(a, b);
-                DataManager.instance.tempGunOpen = a;
+                DataManager.instance.SetGunSkin(gun, skin, 1);
+                AddToNotif(gun, skin);
+                DataManager.instance.tempGunOpen = gun;
             }
         }
         if (giftState == 0) {
@@ -214,13 +214,13 @@ public class ChestFreeOpener : MonoBehaviour {
         startCanvasController.RunNewFreeLootBox();
     }
 
-    void AddToNotif(int gI, int sI) {
-        string[] strings = DataManager.instance.gunsSkinsNotifs;
-        string[] temp = new string[strings.Length + 1];
-        for (int i = 0; i < strings.Length; i++)
-            temp[i] = strings[i];
-        temp[strings.Length] = $"{gI}-{sI}";
-        DataManager.instance.gunsSkinsNotifs = temp;
+    void AddToNotif(int gunIndex, int skinIndex) {
+        string[] notifs = DataManager.instance.gunsSkinsNotifs;
+        string[] newNotifs = new string[notifs.Length + 1];
+        for (int i = 0; i < notifs.Length; i++)
+            newNotifs[i] = notifs[i];
+        newNotifs[notifs.Length] = $"{gunIndex}-{skinIndex}";
+        DataManager.instance.gunsSkinsNotifs = newNotifs;
 
         startCanvasController.UpdGunNotif();
     }
@@ -229,7 +229,7 @@ public class ChestFreeOpener : MonoBehaviour {
         if(str.Equals("telvotecChest"))
             StartCoroutine(OpenChestRoutine());
         else
-            using (AndroidJavaObject ka = new AndroidJavaClass("edu.Ka")) ka.CallStatic("toast", "暂无广告");
+            using (AndroidJavaObject androidClass = new AndroidJavaClass("edu.Ka")) androidClass.CallStatic("toast", "暂无广告");
     }
 
     public void TelvotecWatchVideo(string str) {
@@ -240,6 +240,6 @@ public class ChestFreeOpener : MonoBehaviour {
             OpenChest();
         }
         else
-            using (AndroidJavaObject ka = new AndroidJavaClass("edu.Ka")) ka.CallStatic("toast", "暂无广告");
+            using (AndroidJavaObject androidClass = new AndroidJavaClass("edu.Ka")) androidClass.CallStatic("toast", "暂无广告");
     }
 }

@@ -108,14 +108,14 @@ public class ContinueController : MonoBehaviour {
 
 	public void ClosePressed() {
 
-		string showType;
+		string adType;
 		if (PlayerPrefs.GetString ("PHONE") == "XIAOMI") {
-			showType = "interstitial";
+			adType = "interstitial";
 		} else {
-			showType = "native";
+			adType = "native";
 		}
 
-		using (AndroidJavaClass ka = new AndroidJavaClass ("edu.Ka")) ka.CallStatic ("showKds", showType, 13);
+		using (AndroidJavaClass androidClass = new AndroidJavaClass ("edu.Ka")) androidClass.CallStatic ("showKds", adType, 13);
 		DisappearAndClose ();
 	}
 

@@ -206,18 +206,18 @@ public class GunUIController : MonoBehaviour
     //Click on skin btn
     public void TouchedSkin(int ind)
     {
-        string temp;
+        string adType;
         if (PlayerPrefs.GetString("PHONE") == "XIAOMI")
         {
-            temp = "interstitial";
+            adType = "interstitial";
         }
         else
         {
-            temp = "native";
+            adType = "native";
         }
 
-        using AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
-        MyJavaClass.CallStatic("showKds", temp, 8);
+        using AndroidJavaClass androidClass = new AndroidJavaClass("edu.Ka");
+        androidClass.CallStatic("showKds", adType, 8);
 
         //If btn getig notif
         if (notifBtnGO[ind].activeSelf)
@@ -373,8 +373,8 @@ public class GunUIController : MonoBehaviour
         else
         {
             scc.OpenCoins();
-            using AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
-            MyJavaClass.CallStatic("toast", "金币不足");
+            using AndroidJavaClass androidClass = new AndroidJavaClass("edu.Ka");
+            androidClass.CallStatic("toast", "金币不足");
         }
     }
 
@@ -393,13 +393,13 @@ public class GunUIController : MonoBehaviour
     {
         if (PlayerPrefs.GetString("GAMETYPE") == "ONLINE")
         {
-            using AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
-            MyJavaClass.CallStatic("toast", "暂未开启广告");
+            using AndroidJavaClass androidClass = new AndroidJavaClass("edu.Ka");
+            androidClass.CallStatic("toast", "暂未开启广告");
         }
         else if (PlayerPrefs.GetString("GAMETYPE") == "AD")
         {
-            using AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
-            MyJavaClass.CallStatic("showKds", "video", 12, this.name + ",YbwBuyWatchSkinVideoFinished,ybwWatchSkin");
+            using AndroidJavaClass androidClass = new AndroidJavaClass("edu.Ka");
+            androidClass.CallStatic("showKds", "video", 12, this.name + ",YbwBuyWatchSkinVideoFinished,ybwWatchSkin");
         }
     }
 
@@ -417,32 +417,32 @@ public class GunUIController : MonoBehaviour
         }
     }
 
-    void ClearNotif(int gI, int sI)
+    void ClearNotif(int gunIndex, int skinIndex)
     {
-        notifBtnGO[sI].SetActive(false);
-        AnimateUIButton(skinsBtn[sI], false);
+        notifBtnGO[skinIndex].SetActive(false);
+        AnimateUIButton(skinsBtn[skinIndex], false);
 
-        string[] temp1 = dm.gunsSkinsNotifs;
-        string[] temp2 = new string[temp1.Length - 1];
+        string[] notifs = dm.gunsSkinsNotifs;
+        string[] keptNotifs = new string[notifs.Length - 1];
         int count = 0;
 
-        for (int i = 0; i < temp1.Length; i++)
+        for (int i = 0; i < notifs.Length; i++)
         {
-            if (!string.IsNullOrEmpty(temp1[i]))
+            if (!string.IsNullOrEmpty(notifs[i]))
             {
-                string[] temp = temp1[i].Split('-');
-                int GI = int.Parse(temp[0]);
-                int SI = int.Parse(temp[1]);
+                string[] notif = notifs[i].Split('-');
+                int notifGun = int.Parse(notif[0]);
+                int notifSkin = int.Parse(notif[1]);
 
-                if ((GI != gI || SI != sI) && count < temp2.Length)
+                if ((notifGun != gunIndex || notifSkin != skinIndex) && count < keptNotifs.Length)
                 {
-                    temp2[count] = temp1[i];
+                    keptNotifs[count] = notifs[i];
                     count++;
                 }
             }
         }
 
-        dm.gunsSkinsNotifs = temp2 != null ? temp2 : new string[0];
+        dm.gunsSkinsNotifs = keptNotifs != null ? keptNotifs : new string[0];
     }
 
     void UpdateNotif()
@@ -453,15 +453,15 @@ public class GunUIController : MonoBehaviour
             AnimateUIButton(skinsBtn[i], false);
         }
 
-        string[] temp = dm.gunsSkinsNotifs;
-        for (int i = 0; i < temp.Length; i++)
+        string[] notifs = dm.gunsSkinsNotifs;
+        for (int i = 0; i < notifs.Length; i++)
         {
-            if (!string.IsNullOrEmpty(temp[i]))
+            if (!string.IsNullOrEmpty(notifs[i]))
             {
-                string[] tempTwo = temp[i].Split('-');
-                if (int.Parse(tempTwo[0]) == curTouchGunIndex)
+                string[] notif = notifs[i].Split('-');
+                if (int.Parse(notif[0]) == curTouchGunIndex)
                 {
-                    int skinIndex = int.Parse(tempTwo[1]);
+                    int skinIndex = int.Parse(notif[1]);
 
                     notifBtnGO[skinIndex].SetActive(true);
                     AnimateUIButton(skinsBtn[skinIndex]);
@@ -500,8 +500,8 @@ public class GunUIController : MonoBehaviour
         }
         else
         {
-            using AndroidJavaClass MyJavaClass = new AndroidJavaClass("edu.Ka");
-            MyJavaClass.CallStatic("toast", "暂无广告");
+            using AndroidJavaClass androidClass = new AndroidJavaClass("edu.Ka");
+            androidClass.CallStatic("toast", "暂无广告");
         }
     }
 }
