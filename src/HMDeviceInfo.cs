@@ -7,9 +7,7 @@ public class HMDeviceInfo : MonoBehaviour
 	{
 		get
 		{
-			float scaleFactor = 1.0f;
-			scaleFactor = deviceInfo.CallStatic<float>("screenScaleFactor");
-			return scaleFactor;
+			return deviceInfo.CallStatic<float>("screenScaleFactor");
 		}
 	}
 	public static void OpenAppSettings()

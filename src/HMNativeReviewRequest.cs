@@ -4,7 +4,6 @@ public class HMNativeReviewRequest
 {
 	public static bool RequestReview()
 	{
-		bool putSuccess = false;
-		return putSuccess;
+		return false;
 	}
 }

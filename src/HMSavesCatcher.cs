@@ -4,8 +4,7 @@ public class HMSavesCatcher
 {
 	public static string GetSaves ()
 	{
-		string result = null;
-		return result;
+		return null;
 	}
 
 	public static void ResetSaves ()
