@@ -619,10 +619,10 @@ public class DataManager : MonoBehaviour {
 	}
 	public string[] gunsSkinsNotifs {
 			get {
-					return SPlayerPrefs.GetStringArrayEasy ("kngagsn");
+					return SPlayerPrefs.GetStringArrayEasy (KEY_NON_GAME_ALL_GUN_SKINS_NOTIF);
 			}
 			set {
-					SPlayerPrefs.SetStringArrayEasy ("kngagsn", value);
+					SPlayerPrefs.SetStringArrayEasy (KEY_NON_GAME_ALL_GUN_SKINS_NOTIF, value);
 			}
 	}
 		
@@ -887,12 +887,7 @@ public class DataManager : MonoBehaviour {
 					int third = second + DefaultSettings.OfferDuration + DefaultSettings.OfferInterval;
 					int fourth = third + DefaultSettings.OfferDuration + DefaultSettings.OfferInterval;
 
-					string _first = "1-"+first;
-					string _second = "2-"+second;
-					string _third = "3-"+third;
-					string _fourth = "4-"+fourth;
-
-					OfferArray = new string[]{ _first, _second, _third, _fourth };
+					OfferArray = new string[]{ "1-"+first, "2-"+second, "3-"+third, "4-"+fourth };
 
 					Singleton<ELBELIA.TimeManagerSingleton.TimeManager>.Instance.ResetTimeStampForKey (DefaultSettings.KEY_NONGAME_SPECIAL_OFFER_1_TIME, first);
 					Singleton<ELBELIA.TimeManagerSingleton.TimeManager>.Instance.ResetTimeStampForKey (DefaultSettings.KEY_NONGAME_SPECIAL_OFFER_2_TIME, second);
@@ -930,19 +925,14 @@ public class DataManager : MonoBehaviour {
 		}
 
 	private void SetNewSeasonOffers() {
-		int firstGo = DefaultSettings.OfferInterval;
-		int second = firstGo + DefaultSettings.OfferDuration + DefaultSettings.OfferInterval;
+		int first = DefaultSettings.OfferInterval;
+		int second = first + DefaultSettings.OfferDuration + DefaultSettings.OfferInterval;
 		int third = second + DefaultSettings.OfferDuration + DefaultSettings.OfferInterval;
 		int fourth = third + DefaultSettings.OfferDuration + DefaultSettings.OfferInterval;
 
-		string first = "1-" + firstGo;
-		string _second = "2-" + second;
-		string _third = "3-" + third;
-		string _fourth = "4-" + fourth;
+		OfferArray = new string[]{ "1-" + first, "2-" + second, "3-" + third, "4-" + fourth };
 
-		OfferArray = new string[]{ first, _second, _third, _fourth };
-
-		Singleton<ELBELIA.TimeManagerSingleton.TimeManager>.Instance.ResetTimeStampForKey (DefaultSettings.KEY_NONGAME_SPECIAL_OFFER_1_TIME, firstGo);
+		Singleton<ELBELIA.TimeManagerSingleton.TimeManager>.Instance.ResetTimeStampForKey (DefaultSettings.KEY_NONGAME_SPECIAL_OFFER_1_TIME, first);
 		Singleton<ELBELIA.TimeManagerSingleton.TimeManager>.Instance.ResetTimeStampForKey (DefaultSettings.KEY_NONGAME_SPECIAL_OFFER_2_TIME, second);
 		Singleton<ELBELIA.TimeManagerSingleton.TimeManager>.Instance.ResetTimeStampForKey (DefaultSettings.KEY_NONGAME_SPECIAL_OFFER_3_TIME, third);
 		Singleton<ELBELIA.TimeManagerSingleton.TimeManager>.Instance.ResetTimeStampForKey (DefaultSettings.KEY_NONGAME_SPECIAL_OFFER_4_TIME, fourth);

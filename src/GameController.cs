@@ -364,7 +364,7 @@ public class GameController : MonoBehaviour {
                 if (curLevel >= sections.sectionSettings[i].from) {
                     if (curLevel <= sections.sectionSettings[i].to || curLevel > sections.sectionSettings[i].to && i >= sections.sectionSettings.Length - 1) {
                         maxFloors = sections.sectionSettings[i].levelHeight;
-                        lg.CreateExit(((float)(maxFloors + 1 + (0.0f - (float)curFloor))) * (sections.wallScale * 3.0f));
+                        lg.CreateExit((maxFloors + 1 - curFloor) * (sections.wallScale * 3.0f));
 
                         Debug.Log(maxFloors + " - " + i + " - " + curLevel);
                         curLevelIndex = i;
@@ -633,7 +633,7 @@ public class GameController : MonoBehaviour {
         }
 
         sectionsInUse[0].DisactivateSection();
-        sectionsInWait[sectionsInUse[0].sectionIndex - 1].Add((sectionsInUse[0]));
+        sectionsInWait[sectionsInUse[0].sectionIndex - 1].Add(sectionsInUse[0]);
         sectionsInUse.RemoveAt(0);
     }
 
@@ -1038,7 +1038,7 @@ public class GameController : MonoBehaviour {
 
     void AfterShoot(Vector3 vec) {
         if ( ac != null ) {
-            ac.PlayShoot( (int)dm.curGun );
+            ac.PlayShoot( dm.curGun );
         }
         shootPosY = mGunTR.position.y;
         bullets--;
