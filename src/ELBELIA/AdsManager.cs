@@ -29,8 +29,7 @@ namespace ELBELIA {
 					foreach (JsonProperty ad in entry.GetProperty("ads").EnumerateObject()) {
 						list.Add(new NetworkParams(ad.Name, ad.Value.Deserialize<string[]>()));
 					}
-					NetworkParams[] p = list.ToArray();
-					AdNetwork network = CreateNetwork(entry.GetProperty("name").GetString(), p);
+					AdNetwork network = CreateNetwork(entry.GetProperty("name").GetString(), list.ToArray());
 					networks.Add(network);
 					if (list.Exists(x => x.adType == "banner")) {
 						bannerNetworks.Add(network);
@@ -39,23 +38,23 @@ namespace ELBELIA {
 			}
 		}
 
-		private AdNetwork CreateNetwork(string name, NetworkParams[] p) {
+		private AdNetwork CreateNetwork(string name, NetworkParams[] parameters) {
 			switch (name) {
 				case "Google":
-					return new NetworkGoogle(p);
+					return new NetworkGoogle(parameters);
 				case "Facebook":
-					return new NetworkFacebook(gameObject, p);
+					return new NetworkFacebook(gameObject, parameters);
 				case "AppLovin":
 					// Set before its set-up: the SDK's load events come to this object while it initializes.
 					applovin = new NetworkApplovin(gameObject, new NetworkParams[0]);
-					applovin.Initialize(p);
+					applovin.Initialize(parameters);
 					return applovin;
 				case "AdColony":
-					return new NetworkAdColony(p);
+					return new NetworkAdColony(parameters);
 				case "Unity":
-					return new NetworkUnity(p);
+					return new NetworkUnity(parameters);
 				case "AppsFlyer":
-					return new NetworkAppsFlyer(p);
+					return new NetworkAppsFlyer(parameters);
 			}
 			throw new ArgumentException("Unknown ad network: " + name);
 		}
