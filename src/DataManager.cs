@@ -769,7 +769,7 @@ public class DataManager : MonoBehaviour {
 
 		public bool NotificationsEnabledInSystem() {
 			NotificationType types = NPBinding.NotificationService.EnabledNotificationTypes();
-			if (((int)types & (int)NotificationType.Alert) == (int)NotificationType.Alert) {
+			if ((types & NotificationType.Alert) == NotificationType.Alert) {
 				return true;
 			}
 			return false;

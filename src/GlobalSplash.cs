@@ -21,7 +21,7 @@ public class GlobalSplash : Singleton<GlobalSplash> {
             rt.anchorMax = Vector2.one;
             rt.sizeDelta = Vector2.zero;
             curtain = go.AddComponent<Image>();
-            curtain.color = new Color(0, 0, 0, 0);
+            curtain.color = Color.clear;
             curtain.raycastTarget = false;
         }
         return curtain;
@@ -34,7 +34,7 @@ public class GlobalSplash : Singleton<GlobalSplash> {
 
     public void OpenSplash() {
         Curtain().DOKill();
-        curtain.DOColor(new Color(0, 0, 0, 0), 0.5f);
+        curtain.DOColor(Color.clear, 0.5f);
     }
 
     public void CloseSplash() {
