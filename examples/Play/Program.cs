@@ -99,8 +99,8 @@ public static class Program {
         MethodInfo m = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public).First(x => x.Name == methodName && x.GetParameters().Length == (arg == null ? 0 : 1) || x.Name == methodName && x.GetParameters().Length == 1 && typeof(BaseEventData).IsAssignableFrom(x.GetParameters()[0].ParameterType));
         object first = null;
         if (!m.IsStatic) {
-            object component = typeof(EngineHost).GetMethod("FindAll").MakeGenericMethod(type).Invoke(null, null);
-            first = ((System.Collections.IEnumerable)component).Cast<object>().FirstOrDefault();
+            object components = typeof(EngineHost).GetMethod("FindAll").MakeGenericMethod(type).Invoke(null, null);
+            first = ((System.Collections.IEnumerable)components).Cast<object>().FirstOrDefault();
             if (first == null) {
                 throw new ArgumentException("no active " + typeName);
             }
