@@ -1100,7 +1100,7 @@ public class GameController : MonoBehaviour {
 
 
 
-        int ud = Random.Range(0, 360);
+        int angle = Random.Range(0, 360);
         
         shells[shellIndex].SetActive(true);
         shells[shellIndex].transform.position = pos;
@@ -1111,12 +1111,12 @@ public class GameController : MonoBehaviour {
         shellPath[0].y = shells[shellIndex].transform.localPosition.y;
         shellPath[0].z = shells[shellIndex].transform.localPosition.z;
 
-        shellPath[1].x = shellPath[0].x * 0.5f + Mathf.Sin( ud * Mathf.Deg2Rad ) * 1.0f;
-        shellPath[1].y = shellPath[0].y * 0.5f + Mathf.Cos( ud * Mathf.Deg2Rad ) * 1.0f;
+        shellPath[1].x = shellPath[0].x * 0.5f + Mathf.Sin( angle * Mathf.Deg2Rad ) * 1.0f;
+        shellPath[1].y = shellPath[0].y * 0.5f + Mathf.Cos( angle * Mathf.Deg2Rad ) * 1.0f;
         shellPath[1].z = cameraOffsetZ/2f;
 
-        shellPath[2].x = Mathf.Sin(ud * Mathf.Deg2Rad) * 0.3f;
-        shellPath[2].y = Mathf.Cos(ud * Mathf.Deg2Rad) * 0.3f - 1.0f;
+        shellPath[2].x = Mathf.Sin(angle * Mathf.Deg2Rad) * 0.3f;
+        shellPath[2].y = Mathf.Cos(angle * Mathf.Deg2Rad) * 0.3f - 1.0f;
         shellPath[2].z = -1.0f;
 
         shellRot.x = Random.Range(-360, 360);

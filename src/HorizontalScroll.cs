@@ -29,8 +29,8 @@ public class HorizontalScroll : MonoBehaviour
     private float maxOffset = 0.0f;
     private float deltaOffset = 1f;
     private float speedBounce;
-    private float sbd = 0.6f;
-    private float sba = 0.2f;
+    private float speedBounceDrag = 0.6f;
+    private float speedBounceAlign = 0.2f;
 
     private Vector2 lastTouchPos;
     private Vector2 curTouchPos;
@@ -277,7 +277,7 @@ public class HorizontalScroll : MonoBehaviour
 
         touchLocationIndex = locationIndex;
 
-        speedBounce = sbd;
+        speedBounce = speedBounceDrag;
     }
 
     void MoveScrollBy(float offset)
@@ -464,7 +464,7 @@ public class HorizontalScroll : MonoBehaviour
             case ScrollState.Aligning:
                 nodePointPos.x = horizontalOffset * locationIndex;
                 
-                speedBounce = sba;
+                speedBounce = speedBounceAlign;
 
                 scrollState = ScrollState.Idle;
                 break;
